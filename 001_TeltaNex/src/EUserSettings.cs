@@ -1,0 +1,13 @@
+namespace TeltaNex
+{
+    /// <summary>
+    /// Keys for saved user settings; names act as stored identifiers.
+    /// </summary>
+    public enum EUserSettings
+    {
+        InitialSettings,
+        InitialDialog,
+        UnlockApp,
+        IsSignedIn,
+    }
+}

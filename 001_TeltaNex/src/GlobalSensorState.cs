@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a sensor should be listening; used with GlobalSensorType.
+/// </summary>
+public enum GlobalSensorState
+{
+    Off,
+    On
+}

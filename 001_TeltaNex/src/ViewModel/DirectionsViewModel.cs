@@ -1,0 +1,10 @@
+namespace TeltaNex.ViewModel
+{
+    public class DirectionsViewModel : ViewModelBase
+    {
+        public DirectionsViewModel()
+        {
+
+        }
+    }
+}
