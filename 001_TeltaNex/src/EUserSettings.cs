@@ -8,6 +8,6 @@ namespace TeltaNex
         InitialSettings,
         InitialDialog,
         UnlockApp,
-        IsSignedIn,
+        SignedIn,
     }
 }

@@ -2,6 +2,8 @@ using TeltaNex.Interfaces;
 using System.Globalization;
 using System.Threading;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TeltaNex.Droid.Localize))]
+
 namespace TeltaNex.Droid
 {
     public class Localize : ILocalize
@@ -84,5 +86,18 @@ namespace TeltaNex.Droid
             }
             return netLanguage;
         }
+    }
+
+    /// <summary>
+    /// A platform culture string such as "en-ES", split into its language part.
+    /// </summary>
+    public class PlatformCulture
+    {
+        public PlatformCulture(string platformCultureString)
+        {
+            LanguageCode = platformCultureString.Replace("_", "-").Split('-')[0];
+        }
+
+        public string LanguageCode { get; }
     }
 }

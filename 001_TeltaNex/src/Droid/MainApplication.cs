@@ -8,6 +8,7 @@ namespace TeltaNex.Droid
     /// Tracks the current activity for plugins by hooking activity lifecycle callbacks for the
     /// whole process.
     /// </summary>
+    [Application]
     public class MainApplication : Application, Application.IActivityLifecycleCallbacks
     {
         /// <summary>

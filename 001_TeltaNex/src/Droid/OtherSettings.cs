@@ -6,6 +6,8 @@ using TeltaNex.Droid;
 using TeltaNex.Interfaces;
 using TeltaNex.ViewModel;
 
+[assembly: Xamarin.Forms.Dependency(typeof(OtherSettings))]
+
 namespace TeltaNex.Droid
 {
 	public class OtherSettings : IOtherSettings

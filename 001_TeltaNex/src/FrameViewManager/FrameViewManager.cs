@@ -44,7 +44,7 @@ namespace TeltaNex.FrameViewManager
         /// </summary>
         public static Dictionary<string, InfoBox> infoboxDict = new Dictionary<string, InfoBox>();
 
-        public static void AddInformationBoxToIndex(this Layout<View> view, string key, int index, string labelText)
+        public static void AddInformationBoxToIndex(this Layout<Xamarin.Forms.View> view, string key, int index, string labelText)
         {
             // Duplicate keys are ignored, leaving the existing box and its text unchanged.
             if (infoboxDict.ContainsKey(key))
@@ -69,7 +69,7 @@ namespace TeltaNex.FrameViewManager
             infoboxDict.Add(key, box);
         }
 
-        public static void RemoveInformationBox(this Layout<View> view, string key)
+        public static void RemoveInformationBox(this Layout<Xamarin.Forms.View> view, string key)
         {
             // Removing an unknown key is a no-op.
             if (!infoboxDict.ContainsKey(key))

@@ -15,7 +15,7 @@ namespace TeltaNex.Helpers
 {
     public static class AWSRest
     {
-        public const string BaseURL = "https://backend-api.example/";
+        public static readonly string BaseURL = Environment.GetEnvironmentVariable("TELTANEX_BACKEND_URL") ?? "https://backend-api.example/";
         public static string AuthToken;
 
         public static string RedeemCodeAPIURL

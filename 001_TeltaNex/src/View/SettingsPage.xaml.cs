@@ -283,6 +283,7 @@ namespace TeltaNex.View
             {
                 signUpPage = new SignUpPage();
             }
+            signUpPage.tskCompletion = new TaskCompletionSource<bool>();
 
             await Navigation.PushModalAsync(signUpPage, true);
         }

@@ -5,6 +5,8 @@ using System;
 using System.Linq;
 using System.Text;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TeltaNex.Droid.Helpers.UserSettings_Droid))]
+
 namespace TeltaNex.Droid.Helpers
 {
     /// <summary>

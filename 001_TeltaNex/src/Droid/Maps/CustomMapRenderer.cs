@@ -10,6 +10,8 @@ using Xamarin.Forms.Maps.Android;
 using Xamarin.Forms.Platform.Android;
 using MapView = Android.Gms.Maps.MapView;
 
+[assembly: ExportRenderer(typeof(CustomMap), typeof(TeltaNex.Droid.Maps.CustomMapRenderer))]
+
 namespace TeltaNex.Droid.Maps
 {
     /// <summary>

@@ -5,7 +5,7 @@ namespace TeltaNex.Helpers.Orientation
     /// </summary>
     public enum PageOrientation
     {
-        Horizontal,
-        Vertical
+        Landscape,
+        Portrait
     }
 }
