@@ -17,7 +17,7 @@ namespace TeltaNex.Device
 {
     public class DeviceShell
     {
-        const int IdleMillis = 150;
+        const int IdleMillis = 300;
         const int MaxMillis = 1000;
 
         static readonly Dictionary<string, SensorType> sensorNames = new Dictionary<string, SensorType>
@@ -185,10 +185,12 @@ namespace TeltaNex.Device
 
         void Settle(int maxMillis, int idleMillis = IdleMillis)
         {
-            int before = DeviceServices.Camera.TorchChanges;
             if (maxMillis > 0)
+            {
+                int before = DeviceServices.Camera.TorchChanges;
                 Looper.Pump(maxMillis, idleMillis);
-            torchChangesInLastRun = DeviceServices.Camera.TorchChanges - before;
+                torchChangesInLastRun = DeviceServices.Camera.TorchChanges - before;
+            }
             if (Crash != null)
             {
                 Print("crash: " + Crash);
@@ -197,7 +199,7 @@ namespace TeltaNex.Device
             if (Activity.Alerts.Count > 0)
             {
                 var alert = Activity.Alerts[0];
-                Print("alert: " + alert.Title + " | " + alert.Message + " | [" + alert.Accept + "]" + (alert.Cancel != null ? " [" + alert.Cancel + "]" : ""));
+                Print("alert: " + alert.Title + " | " + alert.Message + " |" + (alert.Accept != null ? " [" + alert.Accept + "]" : "") + (alert.Cancel != null ? " [" + alert.Cancel + "]" : ""));
             }
         }
 
@@ -341,7 +343,7 @@ namespace TeltaNex.Device
         void PrintDevice()
         {
             var camera = DeviceServices.Camera;
-            Print("torch: " + (camera.TorchOn ? "on" : "off") + (torchChangesInLastRun >= 2 ? " (blinking)" : ""));
+            Print("torch: " + (camera.TorchOn ? "on" : "off") + (torchChangesInLastRun > 0 ? " (blinking)" : ""));
             Print("brightness: " + Activity.Window.Attributes.ScreenBrightness.ToString(CultureInfo.InvariantCulture));
             Print("sensors: " + string.Join(" ", DeviceServices.Sensors.RegisteredTypes));
             Print("sounds: " + string.Join(" ", AudioManager.Audio.Manager.Played));
