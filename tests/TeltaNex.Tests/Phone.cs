@@ -86,6 +86,15 @@ namespace TeltaNex.Tests
             return phone;
         }
 
+        /// <summary>Starts the app with the unlock purchased, restored at start, on the Settings tab.</summary>
+        public static Phone Unlocked()
+        {
+            var phone = OnSettings(purchased: true);
+            Assert.Contains("alert: Success | Your purchase was restored.", phone.Do("screen"));
+            phone.Do("answer Ok");
+            return phone;
+        }
+
         public void Dispose()
         {
             Shell.Shutdown();

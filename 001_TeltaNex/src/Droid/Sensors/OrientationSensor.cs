@@ -35,6 +35,11 @@ namespace TeltaNex.Droid.Sensors
                 SensorManager.GetRotationMatrixFromVector(rMat, e.Values.ToArray());
                 SensorManager.GetOrientation(rMat, orientation);
 
+                // The previous reading is kept for the still-lying check
+                App.DynamicValues.LastRotationAngleX = App.DynamicValues.RotationAngleX;
+                App.DynamicValues.LastRotationAngleY = App.DynamicValues.RotationAngleY;
+                App.DynamicValues.LastRotationAngleZ = App.DynamicValues.RotationAngleZ;
+
                 // Radians are mapped into the range 0 to 360; for example, -pi/2 gives -90 + 360 =
                 // 270.
                 App.DynamicValues.RotationAngleX = (float)((orientation[0] * 180f / Math.PI) + 360) % 360;
@@ -82,23 +87,23 @@ namespace TeltaNex.Droid.Sensors
                     }
                     else
                     {
-                        // The raw event value is compared against a start angle in degrees, so
+                        // The current angle is compared against the start angle, both in degrees;
                         // both sides are made absolute before taking the difference.
-                        var xDiff = Math.Abs(Math.Abs(e.Values[0]) - Math.Abs(App.DynamicValues.StartXCalibrateRot));
+                        var xDiff = Math.Abs(Math.Abs(App.DynamicValues.RotationAngleX) - Math.Abs(App.DynamicValues.StartXCalibrateRot));
 
                         if (App.DynamicValues.MaxXCalibrateRot < xDiff)
                         {
                             App.DynamicValues.MaxXCalibrateRot = xDiff;
                         }
 
-                        var yDiff = Math.Abs(Math.Abs(e.Values[1]) - Math.Abs(App.DynamicValues.StartYCalibrateRot));
+                        var yDiff = Math.Abs(Math.Abs(App.DynamicValues.RotationAngleY) - Math.Abs(App.DynamicValues.StartYCalibrateRot));
 
                         if (App.DynamicValues.MaxYCalibrateRot < yDiff)
                         {
                             App.DynamicValues.MaxYCalibrateRot = yDiff;
                         }
 
-                        var zDiff = Math.Abs(Math.Abs(e.Values[2]) - Math.Abs(App.DynamicValues.StartZCalibrateRot));
+                        var zDiff = Math.Abs(Math.Abs(App.DynamicValues.RotationAngleZ) - Math.Abs(App.DynamicValues.StartZCalibrateRot));
 
                         if (App.DynamicValues.MaxZCalibrateRot < zDiff)
                         {
