@@ -97,7 +97,9 @@ namespace TeltaNex.Tests
                 phone.Do("tap Sign up");
                 phone.Do("answer Ok");
 
-                Assert.StartsWith("SettingsPage", phone.Do("screen"));
+                var screen = phone.Do("screen");
+                Assert.StartsWith("SettingsPage", screen);
+                Assert.Contains("Button #AccountingLogout", screen);
                 Assert.Equal("true", Saved("SignedIn"));
                 Assert.Equal(Hash(email), Saved("SignedUsername"));
                 Assert.Equal(Hash("secret"), Saved("SignedPassword"));

@@ -536,6 +536,12 @@ namespace TeltaNex.View
 
         #endregion
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            UpdateSettings();
+        }
+
         // Called on PageAppearing or if login/register was successfull
         public void UpdateSettings()
         {
