@@ -89,13 +89,13 @@ namespace TeltaNex.Droid
     }
 
     /// <summary>
-    /// A platform culture string such as "en-ES", split into its language part.
+    /// A culture tag such as "en-ES" (Localize has turned Android's underscore into a hyphen), split into its language part.
     /// </summary>
     public class PlatformCulture
     {
         public PlatformCulture(string platformCultureString)
         {
-            LanguageCode = platformCultureString.Replace("_", "-").Split('-')[0];
+            LanguageCode = platformCultureString.Split('-')[0];
         }
 
         public string LanguageCode { get; }
