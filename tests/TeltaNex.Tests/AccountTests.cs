@@ -54,6 +54,10 @@ namespace TeltaNex.Tests
             {
                 var email = ExistingAccount();
                 phone.Do("tap AccountingRegister");
+                Assert.Contains("alert: Error | Please enter a valid email address. | [Abort]", phone.Do("tap Sign up"));
+                phone.Do("answer Abort");
+                Assert.StartsWith("SignUpPage", phone.Do("screen"));
+
                 phone.Do("type emailEntry " + email);
                 phone.Do("type passwordEntry1 secret");
                 phone.Do("type passwordEntry2 secreT");
@@ -66,10 +70,6 @@ namespace TeltaNex.Tests
                 phone.Do("answer Abort");
 
                 phone.Do("clear emailEntry");
-                Assert.Contains("alert: Error | Please enter a valid email address.", phone.Do("tap Sign up"));
-                phone.Do("answer Abort");
-                Assert.StartsWith("SignUpPage", phone.Do("screen"));
-
                 phone.Do("type emailEntry " + NewEmail());
                 Assert.Contains("alert: Successful | Your account was created.", phone.Do("tap Sign up"));
                 phone.Do("answer Ok");
