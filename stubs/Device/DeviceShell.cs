@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using Android.App;
 using Android.Hardware;
 using Android.OS;
@@ -19,6 +20,23 @@ namespace TeltaNex.Device
     {
         const int IdleMillis = 300;
         const int MaxMillis = 1000;
+        const int NetworkMillis = 10000;
+
+        static int requestsInFlight;
+
+        /// <summary>Counts the HTTP requests sent and not yet answered, from HttpClient's own activities.</summary>
+        static readonly System.Diagnostics.ActivityListener httpRequests = new System.Diagnostics.ActivityListener
+        {
+            ShouldListenTo = source => source.Name == "System.Net.Http",
+            Sample = (ref System.Diagnostics.ActivityCreationOptions<System.Diagnostics.ActivityContext> options) => System.Diagnostics.ActivitySamplingResult.PropagationData,
+            ActivityStarted = activity => Interlocked.Increment(ref requestsInFlight),
+            ActivityStopped = activity => Interlocked.Decrement(ref requestsInFlight)
+        };
+
+        static DeviceShell()
+        {
+            System.Diagnostics.ActivitySource.AddActivityListener(httpRequests);
+        }
 
         static readonly Dictionary<string, SensorType> sensorNames = new Dictionary<string, SensorType>
         {
@@ -188,7 +206,16 @@ namespace TeltaNex.Device
             if (maxMillis > 0)
             {
                 int before = DeviceServices.Camera.TorchChanges;
-                Looper.Pump(maxMillis, idleMillis);
+                // The phone is not idle while the app waits for a network answer, as a person waits out
+                // a loading box; the pump after the answer runs what the app does with it.
+                var network = System.Diagnostics.Stopwatch.StartNew();
+                bool waiting;
+                do
+                {
+                    waiting = requestsInFlight > 0;
+                    Looper.Pump(maxMillis, idleMillis);
+                }
+                while (Crash == null && (waiting || requestsInFlight > 0) && network.ElapsedMilliseconds < NetworkMillis);
                 torchChangesInLastRun = DeviceServices.Camera.TorchChanges - before;
             }
             if (Crash != null)
