@@ -41,21 +41,16 @@ namespace TeltaNex.Maps
             public Southwest southwest { get; set; }
         }
 
-        public class Northeast
+        public class Northeast : Location
         {
-            public float lat { get; set; }
-            public float lng { get; set; }
         }
 
-        public class Southwest
+        public class Southwest : Location
         {
-            public float lat { get; set; }
-            public float lng { get; set; }
         }
 
         public class Leg
         {
-            public TextValue distance { get; set; }
             public List<Step> steps { get; set; }
         }
 
@@ -70,12 +65,6 @@ namespace TeltaNex.Maps
         {
             public float lat { get; set; }
             public float lng { get; set; }
-        }
-
-        public class TextValue
-        {
-            public string text { get; set; }
-            public int value { get; set; }
         }
 
         #endregion
