@@ -140,9 +140,16 @@ namespace Plugin.Geolocator
         public event EventHandler<PositionEventArgs> PositionChanged;
         public event EventHandler<PositionErrorEventArgs> PositionError;
 
-        public Task<Position> GetPositionAsync(TimeSpan? timeout = null)
+        /// <summary>Without a fix, the request waits out its timeout and is cancelled.</summary>
+        public async Task<Position> GetPositionAsync(TimeSpan? timeout = null)
         {
-            return Task.FromResult(position);
+            var fix = position;
+            if (fix == null)
+            {
+                await Task.Delay(timeout ?? System.Threading.Timeout.InfiniteTimeSpan);
+                throw new TaskCanceledException("No position fix within the timeout");
+            }
+            return fix;
         }
 
         public Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance, bool includeHeading = false, ListenerSettings listenerSettings = null)
@@ -155,6 +162,12 @@ namespace Plugin.Geolocator
         {
             IsListening = false;
             return Task.FromResult(true);
+        }
+
+        /// <summary>The device has no fix (location off) until it next moves.</summary>
+        public void LoseFix()
+        {
+            position = null;
         }
 
         /// <summary>The device moves; listeners hear of it on the main thread.</summary>

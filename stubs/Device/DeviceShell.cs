@@ -181,6 +181,9 @@ namespace TeltaNex.Device
                     var values = args.Skip(1).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
                     Looper.Run(() => DeviceServices.Sensors.Dispatch(sensorNames[args[0]], values));
                     break;
+                case "gps" when args[0] == "off":
+                    Looper.Run(() => Plugin.Geolocator.CrossGeolocator.Device.LoseFix());
+                    break;
                 case "gps":
                     double lat = double.Parse(args[0], CultureInfo.InvariantCulture), lng = double.Parse(args[1], CultureInfo.InvariantCulture);
                     Looper.Run(() => Plugin.Geolocator.CrossGeolocator.Device.MoveTo(lat, lng));

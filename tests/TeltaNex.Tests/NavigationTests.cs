@@ -113,6 +113,29 @@ namespace TeltaNex.Tests
         }
 
         [Fact]
+        public void WithoutALocationFixTheMapStaysAndTheSearchBoxComesBack()
+        {
+            using (var phone = new Phone())
+            {
+                phone.Do("gps off");
+                phone.Do("tab Directions");
+                phone.Do("tap Activate map");
+                phone.Do("wait 1500");
+                var screen = phone.Do("screen");
+                Assert.Contains("CustomMap #NavigationMap", screen);
+                Assert.DoesNotContain("[region", screen);
+
+                phone.Do("type ToLocationEntry 48.1400,11.5800");
+                phone.Do("tap Search");
+                phone.Do("wait 1500");
+                screen = phone.Do("screen");
+                Assert.Contains("Entry #ToLocationEntry", screen);
+                Assert.DoesNotContain("LoadingMapBox", screen);
+                Assert.DoesNotContain("ConfirmationBox", screen);
+            }
+        }
+
+        [Fact]
         public void DistanceIsTheGreatCircleDistance()
         {
             var distance = Directions.GetDistanceForPoints(new Directions.Southwest { lat = 0, lng = 0 }, new Directions.Northeast { lat = 0, lng = 1 });

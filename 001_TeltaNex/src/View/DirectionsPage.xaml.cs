@@ -236,8 +236,17 @@ namespace TeltaNex.View
          */
         private async void JumpToCurrentLocation()
         {
-            // Waits at most one second for a fix; the map moves only after the position arrives.
-            Position position = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromMilliseconds(1000));
+            // Waits at most one second for a fix; the map moves only after the position arrives,
+            // and stays where it is without one.
+            Position position;
+            try
+            {
+                position = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromMilliseconds(1000));
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             // Neue Map-Ausrichtung
             CustomMap navigationMap = (CustomMap) Content.FindByName("NavigationMap");
@@ -289,8 +298,18 @@ namespace TeltaNex.View
             ((ContentView) Content.FindByName("LoadingMapBox")).IsVisible = true;
             ((ContentView) Content.FindByName("ConfirmationBox")).IsVisible = false;
 
-            // Aktuelle Position aus Geolocator
-            Position position = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromMilliseconds(1000));
+            // Aktuelle Position aus Geolocator; without a fix the search box comes back
+            Position position;
+            try
+            {
+                position = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromMilliseconds(1000));
+            }
+            catch (Exception)
+            {
+                ((ContentView) Content.FindByName("LoadingMapBox")).IsVisible = false;
+                ((ContentView) Content.FindByName("NavigationBox")).IsVisible = true;
+                return;
+            }
 
             string latitude = position.Latitude.ToString();
             // ToString uses the current culture, which may write a comma as the decimal separator;

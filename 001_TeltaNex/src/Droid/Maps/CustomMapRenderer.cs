@@ -72,8 +72,16 @@ namespace TeltaNex.Droid.Maps
         {
             var locator = Plugin.Geolocator.CrossGeolocator.Current;
 
-            // Waits at most one second for a fix; a timeout throws inside this async void method.
-            var position = await locator.GetPositionAsync(TimeSpan.FromMilliseconds(1000));
+            // Waits at most one second for a fix; without one the map stays where it is.
+            Plugin.Geolocator.Abstractions.Position position;
+            try
+            {
+                position = await locator.GetPositionAsync(TimeSpan.FromMilliseconds(1000));
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             // Centres the map on the position with a 250 m radius.
             Instance.Map.MoveToRegion(Xamarin.Forms.Maps.MapSpan.FromCenterAndRadius(new Xamarin.Forms.Maps.Position(position.Latitude, position.Longitude), Xamarin.Forms.Maps.Distance.FromMeters(250)));
