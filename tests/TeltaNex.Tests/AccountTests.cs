@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using Android.Content;
@@ -36,6 +37,25 @@ namespace TeltaNex.Tests
             if (redeemedCode)
                 Assert.Equal(AWSRest.SetDataResponses.Success, AWSRest.TrySetCustomData("redeemed_code", true).Result);
             return email;
+        }
+
+        /// <summary>
+        /// Until disposed, the backend's accounting path answers its next request with an HTTP
+        /// error status and an error body naming the exception.
+        /// </summary>
+        static HttpListener AccountingAnswersWithStatus(int status, Type exception)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add(Phone.Server.BaseUrl + "api/accounting/");
+            listener.Start();
+            listener.GetContextAsync().ContinueWith(request =>
+            {
+                var data = Encoding.UTF8.GetBytes("{\"error\":\"" + exception.FullName + ": failed\"}");
+                request.Result.Response.StatusCode = status;
+                request.Result.Response.OutputStream.Write(data, 0, data.Length);
+                request.Result.Response.Close();
+            });
+            return listener;
         }
 
         static void LogIn(Phone phone, string email, string password = "secret")
@@ -90,6 +110,9 @@ namespace TeltaNex.Tests
                 Assert.StartsWith("LoginPage", phone.Do("screen"));
 
                 phone.Do("tap Register");
+                // A failed attempt leaves the login page waiting for the next one
+                Assert.Contains("alert: Error | Please enter a valid email address.", phone.Do("tap Sign up"));
+                phone.Do("answer Abort");
                 phone.Do("clear emailEntry");
                 phone.Do("type emailEntry " + email);
                 phone.Do("type passwordEntry1 secret");
@@ -119,6 +142,10 @@ namespace TeltaNex.Tests
                 phone.Do("type usernameEntry " + email);
                 phone.Do("type passwordEntry wrong");
                 Assert.Contains("alert: Wrong email or password |", phone.Do("tap Login"));
+                phone.Do("answer Ok");
+                // The same error carried by an HTTP error status
+                using (AccountingAnswersWithStatus(401, typeof(EltaVex.Backend.Rest.Accounting.InvalidCredentialsException)))
+                    Assert.Contains("alert: Wrong email or password |", phone.Do("tap Login"));
                 phone.Do("answer Ok");
                 Assert.StartsWith("LoginPage", phone.Do("screen"));
 

@@ -95,12 +95,11 @@ namespace TeltaNex.Helpers
             wr.ContentType = "application/json";
             wr.Accept = "application/json";
             wr.ContentLength = data.Length;
-            var postStream = wr.GetRequestStream();
-            await postStream.WriteAsync(data, 0, data.Length);
-            postStream.Close();
+            using (var postStream = wr.GetRequestStream())
+                await postStream.WriteAsync(data, 0, data.Length);
             #endregion
             #region Get Response
-            var webResponse = (HttpWebResponse)wr.GetResponse();
+            var webResponse = GetResponse(wr);
             if (webResponse == null)
             {
                 return CreateAccountResponses.UnknownError;
@@ -180,12 +179,11 @@ namespace TeltaNex.Helpers
             wr.ContentType = "application/json";
             wr.Accept = "application/json";
             wr.ContentLength = data.Length;
-            var postStream = wr.GetRequestStream();
-            await postStream.WriteAsync(data, 0, data.Length);
-            postStream.Close();
+            using (var postStream = wr.GetRequestStream())
+                await postStream.WriteAsync(data, 0, data.Length);
             #endregion
             #region Get Response
-            var webResponse = (HttpWebResponse)wr.GetResponse();
+            var webResponse = GetResponse(wr);
             if (webResponse == null)
             {
                 return LoginResponses.UnknownError;
@@ -197,6 +195,10 @@ namespace TeltaNex.Helpers
 
             #region Interpret Response
             LoginToAccountResponse lr = JsonConvert.DeserializeObject<LoginToAccountResponse>(strResponse);
+            if (lr == null)
+            {
+                return LoginResponses.UnknownError;
+            }
             if (!string.IsNullOrEmpty(lr.error))
             {
                 if (lr.error.Contains(typeof(InvalidEmailException).FullName))
@@ -450,12 +452,11 @@ namespace TeltaNex.Helpers
             wr.ContentType = "application/json";
             wr.Accept = "application/json";
             wr.ContentLength = data.Length;
-            var postStream = wr.GetRequestStream();
-            await postStream.WriteAsync(data, 0, data.Length);
-            postStream.Close();
+            using (var postStream = wr.GetRequestStream())
+                await postStream.WriteAsync(data, 0, data.Length);
             #endregion
             #region Get Response
-            var webResponse = (HttpWebResponse)wr.GetResponse();
+            var webResponse = GetResponse(wr);
             if (webResponse == null)
             {
                 return false;
@@ -467,6 +468,10 @@ namespace TeltaNex.Helpers
 
             #region Interpret Response
             CheckUserResponse lr = JsonConvert.DeserializeObject<CheckUserResponse>(strResponse);
+            if (lr == null)
+            {
+                return false;
+            }
             if (!string.IsNullOrEmpty(lr.error))
             {
                 return false;
@@ -515,12 +520,11 @@ namespace TeltaNex.Helpers
             wr.ContentType = "application/json";
             wr.Accept = "application/json";
             wr.ContentLength = data.Length;
-            var postStream = wr.GetRequestStream();
-            await postStream.WriteAsync(data, 0, data.Length);
-            postStream.Close();
+            using (var postStream = wr.GetRequestStream())
+                await postStream.WriteAsync(data, 0, data.Length);
             #endregion
             #region Get Response
-            var webResponse = (HttpWebResponse)wr.GetResponse();
+            var webResponse = GetResponse(wr);
             if (webResponse == null)
             {
                 return DeleteAccountResponses.UnknownError;
@@ -532,6 +536,10 @@ namespace TeltaNex.Helpers
 
             #region Interpret Response
             AccountDeletionResponse lr = JsonConvert.DeserializeObject<AccountDeletionResponse>(strResponse);
+            if (lr == null)
+            {
+                return DeleteAccountResponses.UnknownError;
+            }
             if (!string.IsNullOrEmpty(lr.error))
             {
                 if (lr.error.Contains(typeof(InvalidEmailException).FullName))
@@ -556,6 +564,22 @@ namespace TeltaNex.Helpers
                 return DeleteAccountResponses.Success;
             }
             #endregion
+        }
+
+        /// <summary>
+        /// The server's response, also when it answers with an HTTP error status; null when there
+        /// is none.
+        /// </summary>
+        static HttpWebResponse GetResponse(HttpWebRequest wr)
+        {
+            try
+            {
+                return (HttpWebResponse)wr.GetResponse();
+            }
+            catch (WebException e)
+            {
+                return (HttpWebResponse)e.Response;
+            }
         }
 
         internal static string GetHash(string value)

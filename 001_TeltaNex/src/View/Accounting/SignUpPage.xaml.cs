@@ -25,11 +25,12 @@ namespace TeltaNex.View.Accounting
 		}
 
 		/// <summary>
-		/// Cancel closes the page without setting a result, so an awaiting caller is not resumed.
+		/// Cancel closes the page and tells the opener false.
 		/// </summary>
 		public async void OnCancelButtonClicked(object sender, EventArgs e)
 		{
 			await Navigation.PopModalAsync();
+			tskCompletion.TrySetResult(false);
 		}
 
 		public async void OnSignUpButtonClicked(object sender, EventArgs e)
@@ -55,7 +56,7 @@ namespace TeltaNex.View.Accounting
 					// Close page at this point
 					await Navigation.PopModalAsync();
 					// The result is set only after the modal is popped, so whoever awaits it
-					// resumes with this page already gone. Returning skips the false result below.
+					// resumes with this page already gone.
 					tskCompletion.TrySetResult(true);
 					return;
 				case AWSRest.CreateAccountResponses.BadGateway:
@@ -65,10 +66,8 @@ namespace TeltaNex.View.Accounting
 					await DisplayAlert(DynamicTranslationHelper.GetTranslationString("Error"), DynamicTranslationHelper.GetTranslationString("AccountingSignInUnknownErrorDescr"), DynamicTranslationHelper.GetTranslationString("ConfirmAbort"));
 					break;
 			}
-			// Reached after every failure alert, so the opener is told false once the user
-			// dismisses it; the page stays open for another try. TrySetResult keeps a later
-			// completion from throwing after the result is set.
-			tskCompletion.TrySetResult(false);
+			// After a failure alert the page stays open for another try; the opener waits for its
+			// outcome or for Cancel.
 		}
 	}
 }
