@@ -170,6 +170,7 @@ namespace Android.Content
     public interface ISharedPreferencesEditor
     {
         ISharedPreferencesEditor PutString(string key, string value);
+        ISharedPreferencesEditor Remove(string key);
         bool Commit();
     }
 
@@ -216,11 +217,21 @@ namespace Android.Content
             return this;
         }
 
+        /// <summary>As on Android, a null value removes the key on Commit.</summary>
+        public ISharedPreferencesEditor Remove(string key)
+        {
+            pending[key] = null;
+            return this;
+        }
+
         public bool Commit()
         {
             var values = Read();
             foreach (var entry in pending)
-                values[entry.Key] = entry.Value;
+                if (entry.Value == null)
+                    values.Remove(entry.Key);
+                else
+                    values[entry.Key] = entry.Value;
             pending.Clear();
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, JsonSerializer.Serialize(values));

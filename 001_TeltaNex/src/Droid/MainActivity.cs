@@ -83,8 +83,8 @@ namespace TeltaNex.Droid
             // Forms must be initialised before the video player and before App is constructed.
             Forms.Init(this, bundle);
             Octane.Xamarin.Forms.VideoPlayer.Android.FormsVideoPlayer.Init("YOUR_VIDEOPLAYER_LICENSE_KEY");
-            // An exception while building App is only written to the console, so the activity
-            // continues with whatever was loaded.
+            // An exception while building App is written to the console and ends the app, so it
+            // is reported instead of leaving a broken screen.
             try
             {
                 LoadApplication(new App());
@@ -92,6 +92,7 @@ namespace TeltaNex.Droid
             catch (Exception e)
             {
                 System.Console.WriteLine(e.Message);
+                throw;
             }
 
             // Raw pixel sizes and density are stored after App exists, so App's constructor cannot

@@ -200,11 +200,11 @@ namespace TeltaNex.View
                 if (distance.Meters < 25)
                 {
                     FinishNavigationSuccessfully();
+                    // The target view of the finish stays; the map is not recentred on the user
+                    return;
                 }
             }
 
-            // This runs even after arrival, so the last update recenters the map on the user at 75
-            // metres after FinishNavigationSuccessfully has moved it to the target.
             UpdateNavigationData(e.Position.Latitude, e.Position.Longitude);
         }
 

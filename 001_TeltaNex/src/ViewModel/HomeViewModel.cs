@@ -127,6 +127,7 @@ namespace TeltaNex.ViewModel
         {
             StackLayout layout = App.MainTabPage.HomePage.Content.FindByName<StackLayout>("HomeStackLayout");
             FrameViewManager.FrameViewManager.AddInformationBoxToIndex(layout, "LogicDisabledInformation", 0, text);
+            FrameViewManager.FrameViewManager.infoboxDict["LogicDisabledInformation"].Label.TextColor = textColor;
         }
 
         public void RemoveFrameWithText()

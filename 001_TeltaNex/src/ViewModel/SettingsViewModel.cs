@@ -404,6 +404,8 @@ namespace TeltaNex.ViewModel
                 //ManualBlinkActivation is prior to brake light, so don't do anything when in ManualBlinkActivation-Modus
                 if (!SettingsViewModel.ManualBlinkActivation)
                 {
+                    // Braking again starts the after-duration anew once it eases off
+                    App.MainTabPage.SettingsPage.ViewModel.CurrBrakeEndTime = DateTime.MinValue;
                     if(HomeViewModel.CurrentFlashlightState != FlashlightState.Blink)
                         DependencyService.Get<IFlashlightManager>().SetFlashlightState(FlashlightState.Blink);
                 }

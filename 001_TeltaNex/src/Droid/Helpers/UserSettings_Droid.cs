@@ -17,9 +17,9 @@ namespace TeltaNex.Droid.Helpers
         //-------------------------------------
         public void DeleteSetting(string id)
         {
-            // Deleting writes an empty string instead of removing the key, so SettingExists still
-            // returns true afterwards.
-            SaveSetting(id, "");
+            // The key is removed, so SettingExists returns false afterwards.
+            var prefs = Android.App.Application.Context.GetSharedPreferences("TeltaNex", FileCreationMode.Private);
+            prefs.Edit().Remove(id).Commit();
         }
         //-------------------------------------
         public string LoadSetting(string id)
